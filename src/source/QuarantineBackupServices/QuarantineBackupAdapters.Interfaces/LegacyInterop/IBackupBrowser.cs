@@ -1,0 +1,7 @@
+namespace QuarantineBackup.Adapters.LegacyInterop
+{
+	public interface IBackupBrowser
+	{
+		IQuarantinedObject GetObjectById(long objectId);
+	}
+}

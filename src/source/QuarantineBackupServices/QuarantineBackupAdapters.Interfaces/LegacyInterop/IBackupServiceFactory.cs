@@ -1,0 +1,9 @@
+namespace QuarantineBackup.Adapters.LegacyInterop
+{
+	public interface IBackupServiceFactory
+	{
+		IBackupBrowser CreateBackupBrowser();
+
+		IBackupCleaner CreateBackupCleaner();
+	}
+}
