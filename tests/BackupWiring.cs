@@ -71,14 +71,14 @@ namespace QuarantineBackup.Adapters.Tests
             return metadata.Id;
         }
 
-        /// <summary>Five messages on three servers; Ids 1 to 5.</summary>
+        /// <summary>Five messages on three servers, stored 40, 20, 10, 5 and 1 days ago; Ids 1 to 5.</summary>
         public BackupWiring WithFiveMessages()
         {
-            Insert(1, "mail1", "Spam", 50);
-            Insert(2, "mail1", "Virus", 300);
-            Insert(3, "mail2", "Spam", 200);
-            Insert(4, "mail2", "Virus", 400);
-            Insert(5, "mail3", "Phishing", 500);
+            Insert(1, "mail1", "Spam", 50, 40);
+            Insert(2, "mail1", "Virus", 300, 20);
+            Insert(3, "mail2", "Spam", 200, 10);
+            Insert(4, "mail2", "Virus", 400, 5);
+            Insert(5, "mail3", "Phishing", 500, 1);
             return this;
         }
     }
