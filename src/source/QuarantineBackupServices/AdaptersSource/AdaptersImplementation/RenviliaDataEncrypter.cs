@@ -4,10 +4,11 @@ using System.Security.Cryptography;
 using System.Text;
 using Enterprise.Backup.Helpers;
 using Enterprise.Common;
+using QuarantineBackup.Adapters.LegacyInterop;
 
 namespace QuarantineBackup.Adapters.AdaptersImplementation
 {
-	public class RenviliaDataEncrypter : QuarantineBackup.Adapters.LegacyInterop.IDataEncrypter
+	public class RenviliaDataEncrypter : IDataEncrypter
 	{
 		#region Member data
 
@@ -31,8 +32,7 @@ namespace QuarantineBackup.Adapters.AdaptersImplementation
 
 		private static uint ConvertToUnixTimestamp(DateTime date)
 		{
-			DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, 0);
-			TimeSpan diff = date - epoch;
+			TimeSpan diff = date - DateTime.UnixEpoch;
 			return (uint)Math.Floor(diff.TotalSeconds);
 		}
 
