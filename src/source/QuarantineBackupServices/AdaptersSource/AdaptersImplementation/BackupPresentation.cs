@@ -28,12 +28,12 @@ namespace QuarantineBackup.Adapters.AdaptersImplementation
 
 		public BriefCollectionSummary GetBriefCollectionSummary(MetadataFilteringExpression filteringExpression)
 		{
-			var briefCollectionSummary = Enterprise.Backup.StandardMetedataRequests.GetBriefCollectionSummary(_metadataProvider, filteringExpression);
+			var briefCollectionSummary = StandardMetedataRequests.GetBriefCollectionSummary(_metadataProvider, filteringExpression);
 
 			return new BriefCollectionSummary
 			{
 				ObjectCount = (int) briefCollectionSummary.ObjectCount,
-				TotalSize = (long) briefCollectionSummary.TotalSize,
+				TotalSize = briefCollectionSummary.TotalSize,
 			};
 		}
 
@@ -54,9 +54,7 @@ namespace QuarantineBackup.Adapters.AdaptersImplementation
 		
 		public DetailedStatisticsItem[] GetDetailedStatisticsForObjects(MetadataFilteringExpression filteringExpression)
 		{
-			var detailedStatisticsList = MetadataRequests.GetDetailedStatistics(_metadataProvider, filteringExpression);
-				
-			return detailedStatisticsList;
+			return MetadataRequests.GetDetailedStatistics(_metadataProvider, filteringExpression);
 		}
 
 		public System.IO.Stream GetObjectStream(long objectId)
