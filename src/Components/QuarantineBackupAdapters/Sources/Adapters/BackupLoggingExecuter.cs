@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics.CodeAnalysis;
 using BackupServices.ClientFacade;
 using BackupServices.ClientFacade.QuarantineBackupMetadata;
 using Enterprise.Backup.MetadataStore;

@@ -1,9 +1,8 @@
 using BackupServices.ClientFacade;
 using Enterprise.Backup.MetadataStore;
-using System;
+using Enterprise.Common;
 using Enterprise.Backup.MetadataStore.MetadataFiltering;
 using System.Linq;
-using System.Diagnostics.CodeAnalysis;
 
 namespace QuarantineBackup.Adapters
 {
@@ -11,8 +10,8 @@ namespace QuarantineBackup.Adapters
     {
         public static DetailedStatisticsItem[] GetDetailedStatistics(IMetadataProvider metadataProvider, MetadataFilteringExpression metadataFilteringExpression)
         {
-            Enterprise.Common.Guard.CheckNotNull(metadataProvider, "metadataProvider");
-            Enterprise.Common.Guard.CheckNotNull(metadataFilteringExpression, "metadataFilteringExpression");
+            Guard.CheckNotNull(metadataProvider, "metadataProvider");
+            Guard.CheckNotNull(metadataFilteringExpression, "metadataFilteringExpression");
             
 
             var totalCountField = new StatisticsCalculationField("*", StatisticsFunctions.Count);

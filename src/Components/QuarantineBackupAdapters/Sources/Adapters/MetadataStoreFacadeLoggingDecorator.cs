@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics.CodeAnalysis;
 using Enterprise.Backup.MetadataStore;
 
 namespace QuarantineBackup.Adapters
