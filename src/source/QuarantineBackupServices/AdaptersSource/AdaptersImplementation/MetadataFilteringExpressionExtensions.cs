@@ -15,8 +15,8 @@ namespace QuarantineBackup.Adapters.AdaptersImplementation
 		public static MetadataFilteringExpression AddFilterByServerHostName(
 			this MetadataFilteringExpression metadataFilteringExpression, IEnumerable<string> serversHostNames)
 		{
-			var profileSettingsFilteringExpression = new EnumerationPredicate("ServerHostName", serversHostNames.Cast<object>().ToArray());
-			return metadataFilteringExpression.And(profileSettingsFilteringExpression);
+			var serverHostNameFilteringExpression = new EnumerationPredicate("ServerHostName", serversHostNames.Cast<object>().ToArray());
+			return metadataFilteringExpression.And(serverHostNameFilteringExpression);
 		}
 	}
 }
